@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmIfacsBD.Tests
@@ -25,6 +27,9 @@ namespace KNmIfacsBD.Tests
             Assert.Equal("Usuario no válido", error);
             Assert.Equal(0, k.ProgramLogin(new object[] { "usuario", "clave" }, out object salida, out error));
             Assert.Equal(new object[] { "usuario", "clave" }, salida);
+
+            ((IContextChannel)typeof(KNmIfacs).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(k)).OperationTimeout = TimeSpan.FromTicks(1);
+            Assert.NotEqual(0, k.ProgramLogin(new object[] { "usuario", "clave" }, out _, out error));
         }
 
         [Fact]

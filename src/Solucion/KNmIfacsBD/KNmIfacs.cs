@@ -331,7 +331,7 @@ namespace KNmIfacsBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return -1;
             }
 
             catch (Exception e)
