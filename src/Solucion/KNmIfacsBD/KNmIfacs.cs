@@ -2,7 +2,6 @@ using KNmIfacsBD.ServiceReference;
 using KactusDiscovery;
 using Midas;
 using System;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 
