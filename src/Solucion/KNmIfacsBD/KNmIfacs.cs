@@ -130,9 +130,9 @@ namespace KNmIfacsBD
 
             try
             {
-                object ott = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
+                object ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 Params = "";
-                return ott;
+                return ret;
             }
 
             catch (FaultException e)
@@ -142,9 +142,9 @@ namespace KNmIfacsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object osss = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
+                object ret = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref vParams, ref OwnerData);
                 Params = "";
-                return osss;
+                return ret;
             }
             catch (TimeoutException e)
             {
