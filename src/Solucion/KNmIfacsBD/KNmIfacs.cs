@@ -118,7 +118,7 @@ namespace KNmIfacsBD
             }
 
             Object[] vParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 vParams = (object[])Params;
             }
@@ -458,9 +458,7 @@ namespace KNmIfacsBD
             try
             {
                 Object[] o = (object[])pDataIN;
-                int opc;
-                opc = com.GenerarRMT(o);
-                return opc;
+                return com.GenerarRMT(o);
             }
             catch (FaultException e)
             {
