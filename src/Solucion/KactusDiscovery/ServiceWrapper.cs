@@ -9,12 +9,11 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">Servidor de aplicaciones, host:puerto</param>
-        /// <param name="valueB">Nombre del servicio</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="servidor">Servidor de aplicaciones, host:puerto</param>
+        public ServiceWrapper(string servidor, string servicio)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + servidor + "/" + servicio);
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
